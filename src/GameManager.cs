@@ -420,10 +420,9 @@ public class GameManager : MonoBehaviour
 		GlobalInfo.MainGameInfo.chHor_Speed		= myTouchController.GetAxis( "Horizontal" ) * 0.5f;
 
 
-		// The running sound starts when the summed move axes are not zero, which only applies to
-		// the on-foot missions. Opposite inputs that cancel, such as 0.5 and -0.5, count as
-		// standing still and pause the sound.
-		if (GlobalInfo.MainGameInfo.chVer_Speed + GlobalInfo.MainGameInfo.chHor_Speed != 0) {
+		// The running sound starts when either move axis is not zero, which only applies to the
+		// on-foot missions, and pauses when both are zero.
+		if (GlobalInfo.MainGameInfo.chVer_Speed != 0 || GlobalInfo.MainGameInfo.chHor_Speed != 0) {
 			if (GlobalInfo.MainGameInfo.currentMission == 0 ||
 				GlobalInfo.MainGameInfo.currentMission == 3 ||
 				GlobalInfo.MainGameInfo.currentMission == 6 ||
@@ -435,7 +434,7 @@ public class GameManager : MonoBehaviour
 					mainAudioSource.Play ();
 				}
 			}
-		} else if( GlobalInfo.MainGameInfo.chVer_Speed + GlobalInfo.MainGameInfo.chHor_Speed == 0 ) {
+		} else {
 			if (GlobalInfo.MainGameInfo.currentMission == 0 ||
 				GlobalInfo.MainGameInfo.currentMission == 3 ||
 				GlobalInfo.MainGameInfo.currentMission == 6 ||
@@ -530,7 +529,7 @@ public class GameManager : MonoBehaviour
 						}
 						else if( GlobalInfo.MainGameInfo.currentWeaponType == GlobalInfo.WeaponType.Gattling )
 						{
-							mainAudioSource.PlayOneShot( human_m16_singleShot );
+							mainAudioSource.PlayOneShot( human_gattlingSound );
 						}
 					}
 				}
@@ -746,8 +745,7 @@ public class GameManager : MonoBehaviour
 
 	/// <summary>
 	/// Missions 7, 8, 9 and 13 use single shots. A shot is only sent when ammo is above zero and
-	/// readyToShot is set, and the method then returns. If not ready, the press falls through to
-	/// the normal hold-to-fire path below.
+	/// readyToShot is set; a press that is not ready fires nothing.
 	/// </summary>
 	void OnShotPressed()
 	{
@@ -763,7 +761,7 @@ public class GameManager : MonoBehaviour
 					mainCharacter.BroadcastMessage( "OnShot", SendMessageOptions.DontRequireReceiver );
 					return;
 				}
-			break;
+			return;
 
 			case 8:
 				if( GlobalInfo.MainGameInfo.currentBulletCount <= 0 )
@@ -775,7 +773,7 @@ public class GameManager : MonoBehaviour
 					mainCharacter.BroadcastMessage( "OnShot", SendMessageOptions.DontRequireReceiver );
 					return;
 				}
-				break;
+				return;
 
 			case 9:
 				if( GlobalInfo.MainGameInfo.currentBulletCount <= 0 )
@@ -787,7 +785,7 @@ public class GameManager : MonoBehaviour
 					mainCharacter.BroadcastMessage( "OnShot", SendMessageOptions.DontRequireReceiver );
 					return;
 				}
-				break;
+				return;
 
 		case 13:
 			if( GlobalInfo.MainGameInfo.currentBulletCount <= 0 )
@@ -799,7 +797,7 @@ public class GameManager : MonoBehaviour
 				mainCharacter.BroadcastMessage( "OnShot", SendMessageOptions.DontRequireReceiver );
 				return;
 			}
-			break;
+			return;
 
 			default:
 			
@@ -1457,9 +1455,8 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Both failure checks can fire on the same tick, and they repeat every second until Update
-	/// stops. The pause is only set inside TimesUp or Death. levelfailFlag limits the ad to once,
-	/// but the sound and coroutines can start more than once.
+	/// Both failure checks can fire on the same tick. TimesUp and Death pause at once, so Update
+	/// stops and the checks do not repeat. levelfailFlag limits the ad to once.
 	/// </summary>
 	void CheckLevelFailure()
 	{
@@ -1532,17 +1529,17 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The character is hidden at once only if it has an Animator. The fail panel appears after 3
-	/// seconds, which lets the failure sound and label play first.
+	/// Pauses at once so Update stops. The character is hidden at once only if it has an Animator.
+	/// The fail panel appears after 3 seconds, which lets the failure sound and label play first.
 	/// </summary>
 	IEnumerator Death()
 	{
+		GlobalInfo.MainGameInfo.pauseFlag		= true;
 		if( mainCharacter.GetComponent<Animator>() != null )
 		{
 			mainCharacter.gameObject.SetActive( false );
 		}
 		yield return new WaitForSeconds( 3.0f );
-		GlobalInfo.MainGameInfo.pauseFlag		= true;
 		backgroundPanel.SetActive( true );
 		backgroundPanel.GetComponent<TweenAlpha>().PlayForward();
 		failPanel.SetActive( true );

@@ -74,8 +74,8 @@ public class Level3PlayerBehaviour : MonoBehaviour
             return;
         }
 
-        // Once health is below zero, further hits are ignored.
-        if (GlobalInfo.MainGameInfo.health < 0f)
+        // Once health is down to zero, the player is dead and further hits are ignored.
+        if (GlobalInfo.MainGameInfo.health <= 0f)
         {
             return;
         }

@@ -117,6 +117,10 @@ public class MissionTests
         Assert.Equal(1, Played(scene, scene.manager.human_running_Sound));
         scene.touch.SetAxis("Horizontal", -1f);
         Engine.RunFrame(Frame);
+        Assert.True(scene.audio.isPlaying);
+        scene.touch.SetAxis("Vertical", 0f);
+        scene.touch.SetAxis("Horizontal", 0f);
+        Engine.RunFrame(Frame);
         Assert.False(scene.audio.isPlaying);
 
         scene = Play(2);
@@ -205,7 +209,10 @@ public class MissionTests
         scene.touch.PressButton("FireButton");
         Engine.RunFrame(Frame);
         Assert.False(Info.readyToShot);
+        scene.touch.PressButton("FireButton");
+        GameScene.Wait(0.5f);
         Assert.False(Info.shotPeriod);
+        Assert.Equal(5, Info.currentBulletCount);
         Info.currentBulletCount = 0;
         scene.manager.OnAimPressed();
         GameScene.Wait(0.3f);
@@ -378,8 +385,8 @@ public class MissionTests
         GameScene.Wait(1.05f);
         Assert.True(scene.manager.level_Fails_no_Health.gameObject.activeSelf);
         Assert.False(scene.character.gameObject.activeSelf);
-        Assert.Equal(1, Played(scene, scene.manager.levelFailure));
         GameScene.Wait(3f);
+        Assert.Equal(1, Played(scene, scene.manager.levelFailure));
         Assert.True(scene.manager.failPanel.activeSelf);
     }
 
@@ -474,11 +481,11 @@ public class MissionTests
         player.OnDamage(50f);
         Assert.Equal(100f, Info.health);
         Info.pauseFlag = false;
-        player.OnDamage(120f);
+        player.OnDamage(100f);
         Assert.True(player.explosion.activeSelf && player.flame.activeSelf);
         Assert.NotNull(scene.character.GetComponent<Rigidbody>());
         player.OnDamage(10f);
-        Assert.Equal(-20f, Info.health);
+        Assert.Equal(0f, Info.health);
     }
 
     [Fact]
@@ -490,6 +497,7 @@ public class MissionTests
         Assert.True(scene.character.GetComponent<Animator>().enabled);
         GameScene.Wait(0.5f);
         Assert.Equal(2, Engine.objects.Count(gameObject => gameObject.name == "mgCatridge(Clone)"));
+        Assert.Equal(1, Played(scene, scene.manager.human_gattlingSound));
         scene.touch.ReleaseButton("FireButton");
         GameScene.Wait(0.5f);
         Assert.False(scene.character.GetComponent<Animator>().enabled);
