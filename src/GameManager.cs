@@ -509,8 +509,7 @@ public class GameManager : MonoBehaviour
 			{
 				shotDelay_Time		= 0.0f;
 				// An empty magazine fires nothing on this tick. Instead it ends the burst, refills
-				// the magazine for the current weapon and starts the reload animation. The impact
-				// handling below still runs on this tick.
+				// the magazine for the current weapon and starts the reload animation.
 				if( GlobalInfo.MainGameInfo.currentBulletCount > 0 )
 				{
 					GlobalInfo.MainGameInfo.currentBulletCount--;
@@ -582,10 +581,11 @@ public class GameManager : MonoBehaviour
 				
 				}
 				// Impact handling uses the hit from this frame's aim raycast, which is only
-				// updated while the character is not sitting. Each surface tag spawns its own
-				// impact effect 0.3 units above the hit point. AIPlayer colliders get an OnDamage
-				// message carrying the hit point.
-				if( raycastFlag )
+				// updated while the character is not sitting. It runs only when a round was fired:
+				// the empty magazine's branch above has cleared shotPeriod. Each surface tag spawns
+				// its own impact effect 0.3 units above the hit point. AIPlayer colliders get one
+				// OnDamage message carrying the hit point, in mission 12 from its own block.
+				if( raycastFlag && GlobalInfo.MainGameInfo.shotPeriod )
 				{
                     if (hitInfo.collider.CompareTag("Sand"))
                     {
@@ -607,7 +607,7 @@ public class GameManager : MonoBehaviour
                         GameObject impactParticle = (GameObject)Instantiate(woodImpactParticle, GlobalInfo.MainGameInfo.targetPos + new Vector3(0.0f, 0.3f, 0.0f),
                                                 Quaternion.identity);
                     }
-                    if ( hitInfo.collider.CompareTag("AIPlayer") )
+                    if ( hitInfo.collider.CompareTag("AIPlayer") && GlobalInfo.MainGameInfo.currentMission != 12 )
 					{
 						hitInfo.collider.gameObject.SendMessage( "OnDamage", hitInfo.point, SendMessageOptions.DontRequireReceiver );
 					}

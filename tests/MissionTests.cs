@@ -200,6 +200,25 @@ public class MissionTests
         Assert.Equal(25f, Info.targetPos.z, 3);
     }
 
+    class Hits : MonoBehaviour
+    {
+        public int count;
+
+        void OnDamage(Vector3 point) => count++;
+    }
+
+    [Fact]
+    public void AShotOnAnEnemyDamagesItOncePerRound()
+    {
+        GameScene scene = Play(12);
+        GameObject target = Engine.objects.Single(gameObject => gameObject.name == "wall");
+        target.tag = "AIPlayer";
+        Hits hits = target.AddComponent<Hits>();
+        scene.touch.PressButton("FireButton");
+        GameScene.Wait(0.3f);
+        Assert.Equal(1, hits.count);
+    }
+
     [Fact]
     public void TankShotsWaitForReadyToShot()
     {
