@@ -589,22 +589,22 @@ public class GameManager : MonoBehaviour
 				{
                     if (hitInfo.collider.CompareTag("Sand"))
                     {
-                        GameObject impactParticle = (GameObject)Instantiate(concreteImpactParticle, GlobalInfo.MainGameInfo.targetPos + new Vector3(0.0f, 0.3f, 0.0f),
+                        Instantiate(concreteImpactParticle, GlobalInfo.MainGameInfo.targetPos + new Vector3(0.0f, 0.3f, 0.0f),
                                                 Quaternion.identity);
                     }
                     if (hitInfo.collider.CompareTag("Metal"))
                     {
-                        GameObject impactParticle = (GameObject)Instantiate(metalImpactParticle, GlobalInfo.MainGameInfo.targetPos + new Vector3(0.0f, 0.3f, 0.0f),
+                        Instantiate(metalImpactParticle, GlobalInfo.MainGameInfo.targetPos + new Vector3(0.0f, 0.3f, 0.0f),
                                                 Quaternion.identity);
                     }
                     if (hitInfo.collider.CompareTag("RailwayStation"))
                     {
-                        GameObject impactParticle = (GameObject)Instantiate(railwaystationImpactParticle, GlobalInfo.MainGameInfo.targetPos + new Vector3(0.0f, 0.3f, 0.0f),
+                        Instantiate(railwaystationImpactParticle, GlobalInfo.MainGameInfo.targetPos + new Vector3(0.0f, 0.3f, 0.0f),
                                                 Quaternion.identity);
                     }
                     if (hitInfo.collider.CompareTag("Wood"))
                     {
-                        GameObject impactParticle = (GameObject)Instantiate(woodImpactParticle, GlobalInfo.MainGameInfo.targetPos + new Vector3(0.0f, 0.3f, 0.0f),
+                        Instantiate(woodImpactParticle, GlobalInfo.MainGameInfo.targetPos + new Vector3(0.0f, 0.3f, 0.0f),
                                                 Quaternion.identity);
                     }
                     if ( hitInfo.collider.CompareTag("AIPlayer") && GlobalInfo.MainGameInfo.currentMission != 12 )
@@ -620,7 +620,7 @@ public class GameManager : MonoBehaviour
                             hitInfo.collider.gameObject.SendMessage("OnDamage", hitInfo.point, SendMessageOptions.DontRequireReceiver);
                         }
                         else {
-                            GameObject impactParticle = (GameObject)Instantiate(railwaystationImpactParticle, GlobalInfo.MainGameInfo.targetPos + new Vector3(0.0f, 0.3f, 0.0f),
+                            Instantiate(railwaystationImpactParticle, GlobalInfo.MainGameInfo.targetPos + new Vector3(0.0f, 0.3f, 0.0f),
                                                 Quaternion.identity);
                         }
                     }

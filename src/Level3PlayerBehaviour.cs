@@ -47,7 +47,7 @@ public class Level3PlayerBehaviour : MonoBehaviour
             // spawns per frame and the real interval is slightly over 0.2 s.
             if (catridgeTimeCounter > 0.2f)
             {
-                GameObject cat = (GameObject)Instantiate(mgCatridge, catridge_Pos.position, catridge_Pos.rotation);
+                Instantiate(mgCatridge, catridge_Pos.position, catridge_Pos.rotation);
                 catridgeTimeCounter = 0f;
             }
         }
