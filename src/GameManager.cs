@@ -88,7 +88,7 @@ public class GameManager : MonoBehaviour
 	private int			layerMask;
 	private RaycastHit 	hitInfo;
 	private bool 		raycastFlag;
-	private Vector2		temp;
+	private Vector2		crossHairPos;
 	private Vector3		meleePos		= Vector3.zero;
 
 	Collider[] 			findColliders;
@@ -457,12 +457,12 @@ public class GameManager : MonoBehaviour
 		// The crosshair moves with the touch look axes. Y is subtracted because touch Y grows the
 		// opposite way to screen Y. The result is clamped to the screen rectangle, so it can sit
 		// exactly on an edge.
-		temp				= GlobalInfo.MainGameInfo.crossHair_Pos;
+		crossHairPos		= GlobalInfo.MainGameInfo.crossHair_Pos;
 
-		temp				+= new Vector2( GlobalInfo.MainGameInfo.scrHor_Speed, -GlobalInfo.MainGameInfo.scrVer_Speed );
-		temp.x				= Mathf.Clamp( temp.x, 0, Screen.width );
-		temp.y				= Mathf.Clamp( temp.y, 0, Screen.height );
-		GlobalInfo.MainGameInfo.crossHair_Pos	= temp;
+		crossHairPos		+= new Vector2( GlobalInfo.MainGameInfo.scrHor_Speed, -GlobalInfo.MainGameInfo.scrVer_Speed );
+		crossHairPos.x		= Mathf.Clamp( crossHairPos.x, 0, Screen.width );
+		crossHairPos.y		= Mathf.Clamp( crossHairPos.y, 0, Screen.height );
+		GlobalInfo.MainGameInfo.crossHair_Pos	= crossHairPos;
 
 		if (!GlobalInfo.MainGameInfo.sitFlag) {
 			// The aim ray always goes through the screen centre, not through crossHair_Pos. The
