@@ -584,7 +584,7 @@ public class GameManager : MonoBehaviour
 				// updated while the character is not sitting. It runs only when a round was fired:
 				// the empty magazine's branch above has cleared shotPeriod. Each surface tag spawns
 				// its own impact effect 0.3 units above the hit point. AIPlayer colliders get one
-				// OnDamage message carrying the hit point, in mission 12 from its own block.
+				// OnDamage message carrying the hit point.
 				if( raycastFlag && GlobalInfo.MainGameInfo.shotPeriod )
 				{
                     if (hitInfo.collider.CompareTag("Sand"))
@@ -607,22 +607,16 @@ public class GameManager : MonoBehaviour
                         Instantiate(woodImpactParticle, GlobalInfo.MainGameInfo.targetPos + new Vector3(0.0f, 0.3f, 0.0f),
                                                 Quaternion.identity);
                     }
-                    if ( hitInfo.collider.CompareTag("AIPlayer") && GlobalInfo.MainGameInfo.currentMission != 12 )
+                    if ( hitInfo.collider.CompareTag("AIPlayer") )
 					{
 						hitInfo.collider.gameObject.SendMessage( "OnDamage", hitInfo.point, SendMessageOptions.DontRequireReceiver );
 					}
                     // In mission 12 any hit that is not an AIPlayer spawns the railway station
                     // effect, whatever its tag.
-                    if (GlobalInfo.MainGameInfo.currentMission == 12)
+                    if (GlobalInfo.MainGameInfo.currentMission == 12 && !hitInfo.collider.CompareTag("AIPlayer"))
                     {
-                        if (hitInfo.collider.CompareTag("AIPlayer"))
-                        {
-                            hitInfo.collider.gameObject.SendMessage("OnDamage", hitInfo.point, SendMessageOptions.DontRequireReceiver);
-                        }
-                        else {
-                            Instantiate(railwaystationImpactParticle, GlobalInfo.MainGameInfo.targetPos + new Vector3(0.0f, 0.3f, 0.0f),
+                        Instantiate(railwaystationImpactParticle, GlobalInfo.MainGameInfo.targetPos + new Vector3(0.0f, 0.3f, 0.0f),
                                                 Quaternion.identity);
-                        }
                     }
                 }
 			}
